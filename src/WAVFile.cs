@@ -197,6 +197,7 @@ namespace OpenNETCF
                 byte[] data = new byte[m_file.Length - (WF_HEADER_SIZE)];
 
                 // Read all the data from the file into a buffer
+                m_file.Seek(WF_OFFSET_DATA, System.IO.SeekOrigin.Begin);
                 m_file.Read( data, 0, data.Length );
 
                 // Now use that buffer to initialize the wave header
