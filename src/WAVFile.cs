@@ -100,6 +100,9 @@ namespace OpenNETCF
             // Sound Header
             private WAVEHDR m_header;
 
+            // The wave output handle that Play opened
+            private IntPtr m_hwndWaveOut;
+
             /// <summary>
             /// Constructor
             /// </summary>
@@ -122,10 +125,8 @@ namespace OpenNETCF
             /// The Play() member function uses the Wave API to play the wav file. This API states that
             /// you should use waveOutOpen to initialize the device context, then use waveOutPrepare header to 
             /// prepare the sound header, then your wait until the WOM_DONE message is recieved, and finally you
-            /// must call waveOutClose and waveOutUnprepareHeader. We will not follow this best practice here. Instead we will
-            /// open, prepare, write, unprepare and close one after another without waiting for the WOM_DONE message.
-            /// 
-            /// One may want to eliminate this shortcut and follow the best practice of waiting for the playback to complete.
+            /// must call waveOutUnprepareHeader and waveOutClose. Play opens, prepares and writes; the WOM_DONE
+            /// message's handler unprepares the header and closes the device.
             /// </summary>
             public void Play()
             {
@@ -144,17 +145,13 @@ namespace OpenNETCF
 
                 // Open the wav output
                 Core.waveOutOpen(ref hwndWaveOut, 0, m_format, mw.Hwnd, 0, CALLBACK_WINDOW);
+                m_hwndWaveOut = hwndWaveOut;
 
                 // Prepare the wave for playing
                 Core.waveOutPrepareHeader(hwndWaveOut, m_header, (uint)System.Runtime.InteropServices.Marshal.SizeOf(m_header));	
 
                 // play the wave
                 Core.waveOutWrite(hwndWaveOut, m_header, (uint)System.Runtime.InteropServices.Marshal.SizeOf(m_header));
-
-                // The header is unprepared with the same handle it was prepared on, and before
-                // that handle is closed.
-                Core.waveOutUnprepareHeader(hwndWaveOut, m_header, (uint)System.Runtime.InteropServices.Marshal.SizeOf(m_header));
-                Core.waveOutClose(hwndWaveOut);
 
 
             }
@@ -298,6 +295,11 @@ namespace OpenNETCF
             {
                 if(m_waveDone != null && (WAVFile)sender == this)
                     m_waveDone( this );
+
+                // The buffer has played: the header is unprepared with the same handle it was
+                // prepared on, and before that handle is closed.
+                Core.waveOutUnprepareHeader(m_hwndWaveOut, m_header, (uint)System.Runtime.InteropServices.Marshal.SizeOf(m_header));
+                Core.waveOutClose(m_hwndWaveOut);
             }
         }
     }
