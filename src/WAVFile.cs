@@ -167,7 +167,9 @@ namespace OpenNETCF
                 // Create a Wave Format object to hold the file format
                 m_format = new WAVEFORMATEX();
 
-                // Open a stream to read the wav file
+                // Open a stream to read the wav file, releasing the one a previous Open left open
+                if (m_file != null)
+                    m_file.Close();
                 m_file = new System.IO.FileStream(FilePath, System.IO.FileMode.Open);
 
                 // Use that object to get the length of the file
